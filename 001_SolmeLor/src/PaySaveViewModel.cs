@@ -12,12 +12,12 @@ namespace SolmeLor
     /// </summary>
     class PaySaveViewModel : BaseViewModel
     {
-        public PaySaveViewModel(PaySavePoint2Page page)
+        public PaySaveViewModel(PaySavePointPage page)
         {
             Page = page;
         }
 
-        PaySavePoint2Page Page;
+        PaySavePointPage Page;
 
         string _CheckImg = "btn_agreement_checkbox_marked_s.png";
         string _UnCheckImg = "btn_agreement_checkbox_blank2_s.png";

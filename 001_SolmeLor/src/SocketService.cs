@@ -197,7 +197,7 @@ namespace SolmeLor
             // The point value is passed to the view model as text, unparsed.
             string point = (string)data["point"];
             string tempId = (string)data["temp_id"];
-            var page = new PaySavePoint2Page();
+            var page = new PaySavePointPage();
             var vm = new PaySaveViewModel(page);
             vm.Count = point;
             vm.TempID = tempId;
