@@ -85,25 +85,23 @@ namespace SolmeLor
 
                     Sock.Emit("shop", data);
                 }
+            });
 
+            // Registered once here, not in the connect callback, so a reconnect does not add them
+            // again and one event runs its handler once.
+            Sock.On("info", (data) =>
+            {
+                Info((JObject)data);
+            });
 
-                // These handlers are registered inside the connect callback, so each reconnect
-                // adds them again. After n connects a single "info" or "err" event may run its
-                // handler n times and push duplicate pages.
-                Sock.On("info", (data) =>
+            Sock.On("err", (data) =>
+            {
+                // Socket callbacks do not run on the UI thread, so the alert and the page
+                // change are marshalled onto the main thread.
+                Device.BeginInvokeOnMainThread(async () =>
                 {
-                    Info((JObject)data);
-                });
-
-                Sock.On("err", (data) =>
-                {
-                    // Socket callbacks do not run on the UI thread, so the alert and the page
-                    // change are marshalled onto the main thread.
-                    Device.BeginInvokeOnMainThread(async () =>
-                    {
-                        await HUI.AlertASync("스탬프팡 포스 실행 및 로그인이 필요합니다.");
-                        App.ViewMaingPage();
-                    });
+                    await HUI.AlertASync("스탬프팡 포스 실행 및 로그인이 필요합니다.");
+                    App.ViewMaingPage();
                 });
             });
 
@@ -355,6 +353,8 @@ namespace SolmeLor
                 if (IsUse)
                 {
                     var vm = new UsedStampViewModel();
+                    // The stamps used come in the payload's "point", as on the point path.
+                    vm.Point = (string)data["point"];
 
                     // 스탬프 정보 조회
 

@@ -191,8 +191,9 @@ namespace SolmeLor
             var rec = await HNet.HTTPGet(Urls.MEMBER_HISTORY, dic, true);
             if (rec == null)
             {
-                // On a network failure the loading indicator is not hidden here before the app
-                // returns to the main page.
+                // On a network failure the loading indicator is hidden before the app returns to
+                // the main page.
+                HUI.HideLoading();
                 App.ViewMaingPage();
                 return;
             }

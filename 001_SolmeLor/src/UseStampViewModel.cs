@@ -180,8 +180,9 @@ namespace SolmeLor
             var rec = await HNet.HTTPGet(Urls.MEMBER_HISTORY, dic, true);
             if (rec == null)
             {
-                // On a null reply (a network failure) the app returns to the main page without
-                // hiding the loading indicator.
+                // On a network failure the loading indicator is hidden before the app returns to
+                // the main page.
+                HUI.HideLoading();
                 App.ViewMaingPage();
                 return;
             }

@@ -20,6 +20,8 @@ namespace SolmeLor
             return false;
         }
 
+        public string Point { get; set; }
+
         public string Total { get; set; }
 
         public string Benefit { get; set; }

@@ -23,7 +23,7 @@ namespace Acr.UserDialogs
         public bool IsLoading { get; private set; }
 
         /// <summary>The last alert or error shown.</summary>
-        public string LastMessage { get; private set; }
+        public string LastMessage { get; set; }
 
         public IDisposable Alert(string message, string title = null, string okText = null)
         {

@@ -14,13 +14,13 @@ const seed = JSON.parse(fs.readFileSync(path.join(__dirname, 'seed.json'), 'utf8
 const shops = seed.shops;
 const members = seed.members;
 const smsCodes = {};   // "admin:01011111111" -> last code texted
-const pos = {};        // shop id -> { open, pending }
+const pos = {};        // shop id -> { open, pending, tablet: the tablet's last D_Msg }
 const temps = {};      // temp id -> { shop, point, state }
 const tablets = {};    // shop id -> socket
 let tempCount = 0;
 
 const digits = (s) => String(s || '').replace(/\D/g, '');
-const posOf = (shop) => pos[shop] || (pos[shop] = { open: false, pending: null });
+const posOf = (shop) => pos[shop] || (pos[shop] = { open: false, pending: null, tablet: null });
 const memberOf = (shop, phone) => (members[shop] || {})[digits(phone)];
 
 function addMember(shop, phone) {
@@ -214,6 +214,7 @@ const io = require('socket.io')(server);
 io.on('connection', (socket) => {
   socket.on('shop', (data) => {
     tablets[data.shop] = socket;
+    posOf(data.shop).tablet = data.D_Msg;
     console.log('[socket] shop ' + JSON.stringify(data));
   });
   socket.on('member', (data) => console.log('[socket] member ' + JSON.stringify(data)));

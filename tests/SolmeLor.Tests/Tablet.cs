@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading;
@@ -20,12 +23,48 @@ namespace SolmeLor.Tests
         public static readonly string Server = Environment.GetEnvironmentVariable("SOLMELOR_SERVER") ?? "http://127.0.0.1:3199";
         static readonly HttpClient Http = new HttpClient();
         static TabletHost host;
+        static Process server;
 
-        /// <summary>Starts the app anew, as the tablet does; no shop is signed in unless one is given.</summary>
-        public static void Start()
+        /// <summary>Starts the stub server (test.sh has installed it), fresh from its seed data.</summary>
+        public static void StartServer()
         {
+            var dir = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "stubs/server/server.js")))
+                dir = Path.GetDirectoryName(dir);
+            var start = new ProcessStartInfo("node", "server.js") { WorkingDirectory = Path.Combine(dir, "stubs/server"), RedirectStandardOutput = true };
+            start.Environment["PORT"] = new Uri(Server).Port.ToString();
+            server = Process.Start(start);
+            server.OutputDataReceived += (s, e) => { };
+            server.BeginOutputReadLine();
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => StopServer();
+            var until = DateTime.Now.AddSeconds(10);
+            while (true)
+            {
+                try { Http.GetAsync(Server + "/sms/last").Wait(); return; }
+                catch when (DateTime.Now < until) { Thread.Sleep(100); }
+            }
+        }
+
+        public static void StopServer()
+        {
+            if (server == null || server.HasExited)
+                return;
+            server.Kill();
+            server.WaitForExit();
+        }
+
+        /// <summary>Starts the app anew, as the tablet does; no shop is signed in.</summary>
+        public static void Start(bool keepAutoLogin = false)
+        {
+            if (!keepAutoLogin)
+                Xamarin.Essentials.Preferences.Set(Strings.KEY_USE_AUTO_LOGIN, false);
             ShopService.Shop = null;
-            host = host ?? new TabletHost(Server);
+            ((Acr.UserDialogs.UserDialogs)Acr.UserDialogs.UserDialogs.Instance).LastMessage = null;
+            if (host == null)
+            {
+                StartServer();
+                host = new TabletHost(Server);
+            }
             host.Start();
         }
 
@@ -77,17 +116,53 @@ namespace SolmeLor.Tests
             return JObject.Parse(rp.Content.ReadAsStringAsync().Result);
         }
 
-        /// <summary>Signs a shop's admin in through LoginPage and waits for the main screen.</summary>
-        public static void SignIn(string phone)
+        /// <summary>The text of each visible label of the top page.</summary>
+        public static List<string> Texts() => On(() => host.Visible(host.Top).OfType<Label>()
+            .Select(l => l.Text).Where(t => !string.IsNullOrEmpty(t)).ToList());
+
+        public static bool Shown(string name) => On(() => ((VisualElement)host.Top.FindByName(name)).IsVisible);
+
+        /// <summary>The POS and the member as the server holds them.</summary>
+        public static JObject State(string shop, string phone = "") =>
+            Call("/pos/state?shop=" + shop + "&phone=" + phone, false);
+
+        /// <summary>
+        /// Signs a shop in through LoginPage (its sub-admin when role is "부운영자") and waits for the
+        /// main screen and for the tablet to be announced on the socket.
+        /// </summary>
+        public static void SignIn(string phone, string role = "운영자", bool autoLogin = false)
         {
             Start();
             WaitForPage<LoginPage>();
+            Tap(role);
             Keys(phone.Substring(3));
             Tap("인증번호");
             WaitFor(() => Dialog == "[alert] 인증번호가 발송되었습니다.");
-            Keys((string)Call("/sms/last?phone=" + phone, false)["code"]);
+            Keys((string)Call("/sms/last?phone=" + phone + (role == "운영자" ? "" : "&role=subadmin"), false)["code"]);
+            if (autoLogin)
+                Tap("자동로그인");
             Tap("로그인");
             WaitForPage<DisplayPage>();
+            var shop = (string)ShopService.Shop.ID;
+            WaitFor(() => (string)State(shop)["pos"]["tablet"] != null);
+        }
+
+        /// <summary>Opens the shop's POS session, taps Save or Use, and types the phone.</summary>
+        public static void Request<TPage>(string shop, string button, string phone) where TPage : Page
+        {
+            Call("/pos/open?shop=" + shop);
+            Tap(button);
+            WaitForPage<TPage>();
+            Keys(phone.Substring(3));
+            Tap("BtnOK");
+        }
+
+        /// <summary>Stops the stub server, runs what, and starts it again fresh.</summary>
+        public static void WithoutServer(Action what)
+        {
+            StopServer();
+            try { what(); }
+            finally { StartServer(); }
         }
     }
 }
