@@ -10,7 +10,7 @@ namespace Acr.UserDialogs
     {
         IDisposable Alert(string message, string title = null, string okText = null);
         Task AlertAsync(string message, string title = null, string okText = null);
-        IDisposable ShowError(string message, int timeoutMillis = 2000);
+        void ShowError(string message, int timeoutMillis = 2000);
         void ShowLoading(string title = null);
         void HideLoading();
     }
@@ -37,10 +37,9 @@ namespace Acr.UserDialogs
             return Task.CompletedTask;
         }
 
-        public IDisposable ShowError(string message, int timeoutMillis = 2000)
+        public void ShowError(string message, int timeoutMillis = 2000)
         {
             Show("[error] " + message);
-            return null;
         }
 
         public void ShowLoading(string title = null)

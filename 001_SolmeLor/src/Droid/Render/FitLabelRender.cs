@@ -1,3 +1,5 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(RalsaRio.FitLabel), typeof(SolmeLor.Droid.Render.FitLabelRender))]
+
 namespace SolmeLor.Droid.Render
 {
     using Android.Content;
@@ -10,6 +12,10 @@ namespace SolmeLor.Droid.Render
     class FitLabelRender : LabelRenderer
     {
         AutofitHelper label;
+
+        public FitLabelRender(Context context) : base(context)
+        {
+        }
 
         protected override void OnElementChanged(ElementChangedEventArgs<Label> e)
         {
