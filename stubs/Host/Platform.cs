@@ -90,6 +90,9 @@ namespace SolmeLor.Host
             Timer timer = null;
             timer = new Timer(_ => Loop.Post(() =>
             {
+                lock (Timers)
+                    if (!Timers.Contains(timer))
+                        return;
                 if (callback())
                     timer.Change(interval, Timeout.InfiniteTimeSpan);
                 else
@@ -97,6 +100,17 @@ namespace SolmeLor.Host
             }), null, Timeout.Infinite, Timeout.Infinite);
             lock (Timers) Timers.Add(timer);
             timer.Change(interval, Timeout.InfiniteTimeSpan);
+        }
+
+        /// <summary>Stops every timer started so far, as the end of the app's process does.</summary>
+        public void StopTimers()
+        {
+            lock (Timers)
+            {
+                foreach (var timer in Timers)
+                    timer.Dispose();
+                Timers.Clear();
+            }
         }
 
         public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)

@@ -16,23 +16,29 @@ namespace SolmeLor.Host
         public MainLoop Loop { get; } = new MainLoop();
         public App App { get; private set; }
         readonly List<Page> Modals = new List<Page>();
+        readonly PlatformServices Platform;
 
         /// <summary>Starts Forms on this machine against the server at serverUrl.</summary>
         public TabletHost(string serverUrl)
         {
             Urls.Server = serverUrl.TrimEnd('/');
-            Device.PlatformServices = new PlatformServices(Loop);
+            Device.PlatformServices = Platform = new PlatformServices(Loop);
             Device.Info = new TabletInfo();
             Device.SetIdiom(TargetIdiom.Tablet);
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
             DependencyService.Register<RalsaRio.INativeMethods, HostNativeMethods>();
         }
 
-        /// <summary>Loads App, as MainActivity does when the tablet starts the app.</summary>
+        /// <summary>
+        /// Loads App, as MainActivity does when the tablet starts the app. When it was loaded before,
+        /// the last run ends first as its process would: the page on top disappears and its timers stop.
+        /// </summary>
         public void Start()
         {
             Loop.Invoke(() =>
             {
+                Top?.SendDisappearing();
+                Platform.StopTimers();
                 Modals.Clear();
                 App = new App();
                 App.PropertyChanging += (s, e) =>

@@ -210,7 +210,10 @@ const server = http.createServer((req, res) => {
   });
 });
 
-const io = require('socket.io')(server);
+// The app's Socket.IO client (EngineIoClientDotNet 1.0.5) can stall while it upgrades from polling
+// to websocket, and then neither sends nor receives until its heartbeat times out (about 40 s), so
+// the tablet stays on polling here.
+const io = require('socket.io')(server, { allowUpgrades: false });
 io.on('connection', (socket) => {
   socket.on('shop', (data) => {
     tablets[data.shop] = socket;

@@ -63,9 +63,7 @@ namespace SolmeLor.Tests
             Assert.True(Shown("grid_marketing"));
             Tap("동의");
             WaitForPage<SavingPage>();
-            var state = State("P001", phone);
-            Assert.Equal("save_point", (string)state["pos"]["pending"]["type"]);
-            Assert.Equal(phone, (string)state["pos"]["pending"]["phone"]);
+            Pending("P001", phone, "save_point");
             WaitFor(() => (bool?)State("P001", phone)["member"]?["is_agree"] == true);
         }
 
@@ -76,6 +74,7 @@ namespace SolmeLor.Tests
             int before = (int)State("S001", "01012345678")["member"]["stamp"];
             Request<SavePage>("S001", Save, "01012345678");
             WaitForPage<SavingPage>();
+            Pending("S001", "01012345678", "save_stamp");
             Call("/pos/approve?shop=S001&amount=2");
             WaitForPage<SaveStampPage>();
             var vm = ViewModel<SaveStampViewModel>();
@@ -97,9 +96,7 @@ namespace SolmeLor.Tests
             Keys("1200");
             Tap("BtnOK");
             WaitForPage<UsingPage>();
-            var pending = State("P001")["pos"]["pending"];
-            Assert.Equal("use_point", (string)pending["type"]);
-            Assert.Equal(1200, (int)pending["count"]);
+            Assert.Equal(1200, (int)Pending("P001", "01012345678", "use_point")["count"]);
         }
 
         [Fact]
@@ -126,7 +123,7 @@ namespace SolmeLor.Tests
             WaitForPage<UseStampPage>();
             Tap("아메리카노 1잔", "확인");
             WaitForPage<UsingPage>();
-            Assert.Equal("use_stamp", (string)State("S001")["pos"]["pending"]["type"]);
+            Pending("S001", "01012345678", "use_stamp");
             Call("/pos/approve?shop=S001");
             WaitForPage<UsedStampPage>();
             Assert.Equal("10", Texts()[0]);

@@ -153,7 +153,7 @@ namespace SolmeLor.Tests
             Assert.False(Shown("grid_agreement"));
             Tap("동의 안 함");
             WaitForPage<SavingPage>();
-            Assert.Equal("save_stamp", (string)State("S001")["pos"]["pending"]["type"]);
+            Pending("S001", "01034567890", "save_stamp");
         }
 
         [Fact]
@@ -162,6 +162,7 @@ namespace SolmeLor.Tests
             SignIn("01011111111");
             Request<SavePage>("P001", Save, "01012345678");
             WaitForPage<SavingPage>();
+            Pending("P001", "01012345678", "save_point");
             Call("/pos/refuse?shop=P001");
             WaitForPage<SaveCancelPage>();
             WaitForPage<DisplayPage>(6);
@@ -170,6 +171,7 @@ namespace SolmeLor.Tests
             Keys("1000");
             Tap("BtnOK");
             WaitForPage<UsingPage>();
+            Pending("P001", "01012345678", "use_point");
             Call("/pos/refuse?shop=P001");
             WaitForPage<UseCancelPage>();
         }

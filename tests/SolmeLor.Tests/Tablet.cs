@@ -127,6 +127,18 @@ namespace SolmeLor.Tests
             Call("/pos/state?shop=" + shop + "&phone=" + phone, false);
 
         /// <summary>
+        /// Waits until the POS holds the request of this type from phone (the socket may deliver it
+        /// after the page shows) and returns it.
+        /// </summary>
+        public static JToken Pending(string shop, string phone, string type)
+        {
+            JToken pending = null;
+            WaitFor(() => (pending = State(shop)["pos"]["pending"]).HasValues &&
+                (string)pending["phone"] == phone && (string)pending["type"] == type);
+            return pending;
+        }
+
+        /// <summary>
         /// Signs a shop in through LoginPage (its sub-admin when role is "부운영자") and waits for the
         /// main screen and for the tablet to be announced on the socket.
         /// </summary>
