@@ -15,8 +15,7 @@ namespace SolmeLor
         }
 
         /// <summary>
-        /// Shows a fresh main screen; a new DisplayPage each time, since its Use and Save guards are
-        /// never reset.
+        /// Shows a fresh main screen, a new DisplayPage each time.
         /// </summary>
         public static void ViewMaingPage()
         {

@@ -116,14 +116,15 @@ namespace SolmeLor
         {
             get
             {
-                // The busy flag is never reset in this class, so after one tap every further tap
-                // is ignored for the life of this view model.
+                // The busy flag drops further taps while the page is being pushed, and is cleared
+                // once it is shown, so the button works again when the page is closed.
                 return new Command(async () =>
                 {
                     if (_IsSaveBusy)
                         return;
                     _IsSaveBusy = true;
                     await Page.Navigation.PushModalAsync(new SavePage());
+                    _IsSaveBusy = false;
                 });
             }
         }
@@ -138,6 +139,7 @@ namespace SolmeLor
                         return;
                     _IsUseBusy = true;
                     await Page.Navigation.PushModalAsync(new UsePage());
+                    _IsUseBusy = false;
                 });
             }
         }

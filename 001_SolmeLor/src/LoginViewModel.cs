@@ -453,8 +453,8 @@ namespace SolmeLor
             {
                 var obj = HCommon.Json(rp);
                 HUI.HideLoading();
-                // A response without a boolean "result", or one that is not JSON, throws and lands
-                // in the catch, which hides the spinner without showing an alert.
+                // A failed call, or a response without a boolean "result" or that is not JSON,
+                // throws and lands in the catch, which hides the spinner and shows an alert.
                 if (!(bool)obj["result"])
                 {
                     HUI.ShowError((string)obj["msg"]);
@@ -473,6 +473,7 @@ namespace SolmeLor
                 HCommon.Log("ExeSMS err : " + e.Message);
 
                 HUI.HideLoading();
+                HUI.Alert("오류가 발생했습니다.");
             }
 
             IsBusy = false;
@@ -550,6 +551,7 @@ namespace SolmeLor
                 HCommon.Log("ExeLogin err : " + e.Message);
 
                 HUI.HideLoading();
+                IsBusy = false;
                 return;
             }           
         }
@@ -575,31 +577,41 @@ namespace SolmeLor
                 return;
             }
 
-            // Unlike the other handlers this has no try/catch, so a missing key or a bad reply
-            // throws out of a call nobody awaits.
-            var obj = HCommon.Json(rp);
-            ShopService.Shop.Images = new List<string>();
-            foreach(var img in obj["list"])
+            // A missing key or a bad reply shows the same alert as a failed call.
+            try
             {
-                string _img = img["img"].ToString();
-                ShopService.Shop.Images.Add(_img);
-            }
+                var obj = HCommon.Json(rp);
+                ShopService.Shop.Images = new List<string>();
+                foreach(var img in obj["list"])
+                {
+                    string _img = img["img"].ToString();
+                    ShopService.Shop.Images.Add(_img);
+                }
 
-            ShopService.Shop.DisplayText = (string)obj["display_text"];
-            ShopService.Shop.DisplayImage = (string)obj["display_img"];
-            ShopService.Shop.IsPoint = (bool)obj["is_point"];
-            // Exactly one of the display text or the display image is made visible, and an empty
-            // image string means text is shown.
-            if(ShopService.Shop.DisplayImage == string.Empty)
-            {
-                ShopService.Shop.DisplayTextVisable = true;
-            }
-            else
-            {
-                ShopService.Shop.DisplayImageVisable = true;
-            }
+                ShopService.Shop.DisplayText = (string)obj["display_text"];
+                ShopService.Shop.DisplayImage = (string)obj["display_img"];
+                ShopService.Shop.IsPoint = (bool)obj["is_point"];
+                // Exactly one of the display text or the display image is made visible, and an
+                // empty image string means text is shown.
+                if(ShopService.Shop.DisplayImage == string.Empty)
+                {
+                    ShopService.Shop.DisplayTextVisable = true;
+                }
+                else
+                {
+                    ShopService.Shop.DisplayImageVisable = true;
+                }
 
-            ShopService.Shop.BenefitHTML = (string)obj["benefit"] ;
+                ShopService.Shop.BenefitHTML = (string)obj["benefit"] ;
+            }
+            catch (Exception e)
+            {
+                HCommon.Log("ViewDisplayPageAsync err : " + e.Message);
+
+                HUI.HideLoading();
+                HUI.Alert("오류가 발생했습니다.");
+                return;
+            }
 
             // Replacing MainPage removes the sign-in page from navigation, so Back cannot return
             // to it.

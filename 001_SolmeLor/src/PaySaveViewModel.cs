@@ -18,6 +18,7 @@ namespace SolmeLor
         }
 
         PaySavePointPage Page;
+        bool IsSaveing = false;
 
         string _CheckImg = "btn_agreement_checkbox_marked_s.png";
         string _UnCheckImg = "btn_agreement_checkbox_blank2_s.png";
@@ -205,6 +206,8 @@ namespace SolmeLor
             {
                 HCommon.Log("UserAgreeCheckAsync err : " + ex.Message);
                 HUI.HideLoading();
+                HUI.Alert("오류가 발생했습니다.");
+                return;
             }
 
             Save();
@@ -440,6 +443,11 @@ namespace SolmeLor
         /// </summary>
         private async void Save()
         {
+            // A second tap while the first request is going out sends nothing more.
+            if (IsSaveing)
+                return;
+            IsSaveing = true;
+
             var dic = ShopService.Instance.AuthInfo();
             dic["phone"] = Phone;
             dic["temp_id"] = TempID;
@@ -554,6 +562,8 @@ namespace SolmeLor
             catch (Exception ex)
             {
                 HCommon.Log("Save err : " + ex.Message);
+                await RalsaRio.HUI.AlertASync("오류가 발생했습니다.");
+                App.ViewMaingPage();
             }
         }
 

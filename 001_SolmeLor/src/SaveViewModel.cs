@@ -414,8 +414,8 @@ namespace SolmeLor
                 }
 
                 // A new member sees the terms first. A known member who has not agreed sees the
-                // marketing prompt. Only an agreed member, or a failed parse, goes straight on to
-                // Save.
+                // marketing prompt. Only an agreed member goes straight on to Save; a failed check
+                // shows an alert and stays on the keypad.
                 if ((bool)obj["is_new"])
                 {
                     Page.FindByName<Grid>("grid_agreement").IsVisible = true;
@@ -432,6 +432,8 @@ namespace SolmeLor
             {
                 HCommon.Log("UserAgreeCheckAsync err : " + e.Message);
                 HUI.HideLoading();
+                HUI.Alert("오류가 발생했습니다.");
+                return;
             }
 
             Save();
@@ -439,6 +441,9 @@ namespace SolmeLor
 
         async void Save()
         {
+            // A second tap while the first request is going out sends nothing more.
+            if (IsSaveing)
+                return;
             IsSaveing = true;
             // The phone number is put on the socket service before Send, so the request goes out
             // for this customer.

@@ -21,6 +21,7 @@ namespace SolmeLor
             base.OnAppearing();
 
             HCommon.Log("SavingPage OnAppearing");
+            IsActive = true;
 
             ImgLoading.ImageList = new Dictionary<string, int>()
             {

@@ -107,14 +107,17 @@ namespace SolmeLor
 
             // Timer
             IsRunning = true;
-            // Sends a ping once a minute for the life of the app. The timer returns true
-            // regardless of connection state, and IsRunning is never checked.
+            // Sends a ping once a minute until Stop clears IsRunning, whatever the connection
+            // state.
             Device.StartTimer(new TimeSpan(0, 1, 0), TimerPing);
 
         }
 
         private bool TimerPing()
         {
+            if (!IsRunning)
+                return false;
+
             // The counter goes up by one per tick, so the server receives 1, 2, 3 and so on. After
             // about 4,294,967,295 ticks the uint wraps back to 0.
             Sock.Emit("ping", new object[] { ++CountPing });
@@ -243,9 +246,8 @@ namespace SolmeLor
                 // null value throws here.
                 _Phone = _Phone.Replace("-", "");
 
-                // Only an empty string stops the request; a null Shop still emits "member" with a
-                // null shop.
-                if (this.Shop == string.Empty)
+                // With no shop set yet (null or empty) no request is sent.
+                if (string.IsNullOrEmpty(this.Shop))
                     return;
 
                 var data = new JObject();
@@ -337,6 +339,8 @@ namespace SolmeLor
                         catch (Exception e)
                         {
                             HCommon.Log("IsUse err : " + e.Message);
+                            await HUI.AlertASync("[오류]사용은 완료되었지만 사용내역을 표시할 수 없습니다.");
+                            App.ViewMaingPage();
                         }
                     }
                 }
@@ -363,7 +367,7 @@ namespace SolmeLor
                     dic["shop"] = ShopService.Shop.ID;
 
                     // Unlike the point path, a null result is not checked here. It goes straight
-                    // into the try block and is only logged if parsing fails.
+                    // into the try block, whose catch shows the alert as the point path does.
                     var ret = await HNet.HTTPGet(Urls.MEMBER_STAMP, dic, false);
 
                     try
@@ -401,6 +405,8 @@ namespace SolmeLor
                     catch (Exception e)
                     {
                         HCommon.Log("IsUse err : " + e.Message);
+                        await HUI.AlertASync("[오류]사용은 완료되었지만 사용내역을 표시할 수 없습니다.");
+                        App.ViewMaingPage();
                     }
                 }
                 else
@@ -465,6 +471,8 @@ namespace SolmeLor
                         catch (Exception e)
                         {
                             HCommon.Log("IsSave err : " + e.Message);
+                            await HUI.AlertASync("[오류]적립은 완료되었지만 적립내역을 표시할 수 없습니다.");
+                            App.ViewMaingPage();
                         }
                     }
                 }
@@ -529,6 +537,8 @@ namespace SolmeLor
                         catch (Exception e)
                         {
                             HCommon.Log("IsSave err : " + e.Message);
+                            await HUI.AlertASync("[오류]적립은 완료되었지만 적립내역을 표시할 수 없습니다.");
+                            App.ViewMaingPage();
                         }
                     }
                 }

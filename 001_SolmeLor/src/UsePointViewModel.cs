@@ -114,8 +114,8 @@ namespace SolmeLor
 
 
         /// <summary>
-        /// IsUseTab is flipped after the switch, so each tap alternates between the benefit view
-        /// and the history view.
+        /// IsUseTab follows the view shown after the switch, so each tap alternates between the
+        /// benefit view and the history view, also when a second tap comes during the first load.
         /// </summary>
         public Command CmdTab => new Command(async () =>
         {
@@ -132,7 +132,7 @@ namespace SolmeLor
                 ViewHistory = false;
                 BtnTabSel = false;
             }
-            IsUseTab = !IsUseTab;
+            IsUseTab = !ViewHistory;
         });
 
 

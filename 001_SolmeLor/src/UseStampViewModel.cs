@@ -140,8 +140,8 @@ namespace SolmeLor
 
         bool IsUseTab = true;
         /// <summary>
-        /// Same toggle as the points page: history loads on the first switch, and IsUseTab flips
-        /// after each tap.
+        /// Same toggle as the points page: history loads on the first switch, and IsUseTab follows
+        /// the view shown after each tap.
         /// </summary>
         public Command CmdTab => new Command(async () =>
         {
@@ -158,7 +158,7 @@ namespace SolmeLor
                 ViewHistory = false;
                 BtnTabSel = false;
             }
-            IsUseTab = !IsUseTab;
+            IsUseTab = !ViewHistory;
         });
 
         /// <summary>

@@ -125,6 +125,7 @@ namespace SolmeLor
                 {
                     HCommon.Log("Use err : " + ex.Message);
                     HUI.HideLoading();
+                    HUI.Alert("오류가 발생했습니다.");
                     return;
                 }
 
@@ -171,6 +172,7 @@ namespace SolmeLor
                 {
                     HCommon.Log("Use err : " + ex.Message);
                     HUI.HideLoading();
+                    HUI.Alert("오류가 발생했습니다.");
                 }
             }
         }

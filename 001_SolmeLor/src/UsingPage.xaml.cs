@@ -23,6 +23,7 @@ namespace SolmeLor
             base.OnAppearing();
 
             HCommon.Log("SavingPage OnAppearing");
+            IsActive = true;
             // Each entry pairs a frame image with an int, 500 for both frames.
             Dictionary<string, int> imgList = new Dictionary<string, int>
             {

@@ -32,17 +32,34 @@ namespace SolmeLor.Tests
             }
         }
 
-        [Fact]
-        public void FailedHistoryCallLeavesNoLoadingOverlay()
+        [Theory]
+        [InlineData("01011111111", "P001")]
+        [InlineData("01022221111", "S001")]
+        public void FailedHistoryCallLeavesNoLoadingOverlay(string admin, string shop)
         {
-            SignIn("01022221111");
-            Request<UsePage>("S001", "img_main_btn_use.png", "01012345678");
-            WaitForPage<UseStampPage>();
+            SignIn(admin);
+            Request<UsePage>(shop, "img_main_btn_use.png", "01012345678");
+            WaitFor(() => Top is UsePointPage || Top is UseStampPage);
             WithoutServer(() =>
             {
                 Tap("img_use_btn_use3.png");
                 WaitForPage<DisplayPage>();
                 Assert.False(Loading);
+            });
+        }
+
+        [Fact]
+        public void FailedConsentCheckKeepsTheCounterSaveOnTheKeypad()
+        {
+            SignIn("01011111111");
+            Call("/pos/temp_save?shop=P001&amount=300");
+            WaitForPage<PaySavePointPage>();
+            Keys("12345678");
+            WithoutServer(() =>
+            {
+                Tap("BtnOK");
+                WaitFor(() => Dialog == "[alert] 오류가 발생했습니다." || Top is DisplayPage);
+                Assert.IsType<PaySavePointPage>(Top);
             });
         }
     }

@@ -56,8 +56,12 @@ namespace SolmeLor.Tests
         public void J5_NewMemberAgreesAndTheSaveGoesToThePos()
         {
             SignIn("01011111111");
+            Tap(Save);
+            WaitForPage<SavePage>();
+            Back();
+            WaitForPage<DisplayPage>();
             var phone = NewPhone();
-            Request<SavePage>("P001", Save, phone);
+            Request<SavePage>("P001", "img_main_btn_save_on.png", phone);
             WaitFor(() => Shown("grid_agreement"));
             Tap("check_1", "check_2", "check_3", "다음");
             Assert.True(Shown("grid_marketing"));
@@ -65,6 +69,8 @@ namespace SolmeLor.Tests
             WaitForPage<SavingPage>();
             Pending("P001", phone, "save_point");
             WaitFor(() => (bool?)State("P001", phone)["member"]?["is_agree"] == true);
+            CoverAndBack();
+            WaitForPage<DisplayPage>(35);
         }
 
         [Fact]
@@ -90,13 +96,19 @@ namespace SolmeLor.Tests
         {
             SignIn("01011111111");
             int balance = (int)State("P001", "01012345678")["member"]["point"];
-            Request<UsePage>("P001", Use, "01012345678");
+            Tap(Use);
+            WaitForPage<UsePage>();
+            Back();
+            WaitForPage<DisplayPage>();
+            Request<UsePage>("P001", "img_main_btn_use_on.png", "01012345678");
             WaitForPage<UsePointPage>();
             Assert.Equal(balance.ToString("#,##0"), ViewModel<UsePointViewModel>().PointCurrent);
             Keys("1200");
             Tap("BtnOK");
             WaitForPage<UsingPage>();
             Assert.Equal(1200, (int)Pending("P001", "01012345678", "use_point")["count"]);
+            CoverAndBack();
+            WaitForPage<DisplayPage>(35);
         }
 
         [Fact]

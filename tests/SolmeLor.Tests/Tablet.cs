@@ -85,6 +85,16 @@ namespace SolmeLor.Tests
                 Assert.True(On(() => host.Tap(name)), "nothing on " + Top.GetType().Name + " shows " + name);
         }
 
+        /// <summary>Closes the page on top, as Android's Back button does.</summary>
+        public static void Back() => On(() => host.App.MainPage.Navigation.PopModalAsync());
+
+        /// <summary>Shows another page over the top one, then closes it with Back.</summary>
+        public static void CoverAndBack()
+        {
+            On(() => host.App.MainPage.Navigation.PushModalAsync(new ContentPage()));
+            Back();
+        }
+
         /// <summary>Types on the page's keypad.</summary>
         public static void Keys(string digits) => Tap(digits.Select(d => "BtnNum" + d).ToArray());
 

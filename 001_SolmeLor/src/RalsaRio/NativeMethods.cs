@@ -75,13 +75,21 @@ namespace RalsaRio
             }
             // Rotation happens after scaling, so a 90 degree turn swaps the output's width and
             // height.
-            Bitmap resizedImage = Bitmap.CreateBitmap(Bitmap.CreateScaledBitmap(originalImage, (int)tmpWidth, (int)tmpHeight, false), 0, 0, (int)tmpWidth, (int)tmpHeight, matrix, false);
+            Bitmap scaledImage = Bitmap.CreateScaledBitmap(originalImage, (int)tmpWidth, (int)tmpHeight, false);
+            Bitmap rotatedImage = Bitmap.CreateBitmap(scaledImage, 0, 0, (int)tmpWidth, (int)tmpHeight, matrix, false);
 
-            resizedImage = resizedImage.Copy(Bitmap.Config.Argb8888, true);
+            Bitmap resizedImage = rotatedImage.Copy(Bitmap.Config.Argb8888, true);
             using (MemoryStream ms = new MemoryStream())
             {
                 // Save the resulting image to the memory stream
                 resizedImage.Compress(Bitmap.CompressFormat.Jpeg, quality, ms);
+
+                // Frees the native pixels of every bitmap made here. Android may hand back the
+                // same bitmap from more than one step, and recycling one twice does nothing.
+                foreach (Bitmap bitmap in new[] { originalImage, scaledImage, rotatedImage, resizedImage })
+                {
+                    bitmap.Recycle();
+                }
 
                 return ms.ToArray(); // return the byte array of the new image
             }
